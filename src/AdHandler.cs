@@ -157,9 +157,6 @@ public class AdHandler {
 	public static void showAdvert(bool top = true, bool doShow = true){
 		if(willAdvertShow){
 			lastWasTop = top;
-			// lastWasBig is reset first, so a ready banner is always repositioned here rather than
-			// reloaded, even if it was the large one.
-			lastWasBig = false;
 			hasLoadedOne = true;
 			if(lastWasBig == false && bannerIsReady == true){
 				if (top) {
@@ -181,6 +178,9 @@ public class AdHandler {
 					AdmobAd.Instance().LoadBannerAd((AdmobAd.BannerAdType)(getScreenSize() > 1 ? 3 : 1), AdmobAd.AdLayout.Bottom_Centered, !doShow);
 				}
 			}
+			// Cleared after the check above, so a large banner is replaced by a loaded normal one
+			// rather than moved.
+			lastWasBig = false;
 			
 			// Read later by the shown-event handler, so a banner that finishes loading after a
 			// hide request is hidden again.

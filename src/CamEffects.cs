@@ -31,6 +31,7 @@ public class CamEffects : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		self = this;
+		Billboarder.currentCamera = currentCamera = GetComponent<Camera>();
 	}
 	
 	public static void setDrawDistance(bool inVal){

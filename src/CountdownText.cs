@@ -50,7 +50,7 @@ public class CountdownText : MonoBehaviour {
 		// fill in. Example: 0.5 gives ".5", then "0.5".
 		string tl = (inVal).ToString("#.#");
 		if(inVal < 0.1f){
-			tl = "0.0";	
+			tl = ".0";	
 		}
 		if(inVal < 1f){
 			tl = "0" + tl;	

@@ -270,9 +270,11 @@ public class GameManager : MonoBehaviour
     {
         hasFirstAdPopped = true;
  
+        GameObject overlay = null;
         if(ShowLoadScreen)
         {
             displayPrefab(LoadingAd_Prefab);
+            overlay = activeUIPrefabs[activeUIPrefabs.Count - 1];
         }
  
         if (ShowLoadScreen)
@@ -291,9 +293,10 @@ public class GameManager : MonoBehaviour
  
         if (ShowLoadScreen)
         {
-            // removeLastPrefab pops the newest entry. The overlay is the one removed only if
-            // nothing else was displayed during the wait.
-            removeLastPrefab ();
+            // Only the overlay is removed: a screen displayed during the wait, such as the level
+            // end screen, stays.
+            activeUIPrefabs.Remove(overlay);
+            DestroyImmediate(overlay);
         }
     }
  
@@ -303,6 +306,7 @@ public class GameManager : MonoBehaviour
     /// <param name="output"></param>
     public void Log(string output)
     {
+        Debug.Log(output);
     }
  
     #region Data Manipulation

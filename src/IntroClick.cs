@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class IntroClick : MonoBehaviour {
+	
+	public static bool levelWasSelected = false;
+}
