@@ -40,10 +40,6 @@ namespace UnityEngine {
 			return base.GetHashCode();
 		}
 
-		public override string ToString(){
-			return name;
-		}
-
 		// Clones the object's GameObject with its components; references to the original or its
 		// components point at the clone's. The clones' Awake runs at once.
 		public static Object Instantiate(Object original){
@@ -309,10 +305,6 @@ namespace UnityEngine {
 		public static Vector3 operator +(Vector3 a, Vector3 b){ return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b){ return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator *(Vector3 a, float d){ return new Vector3(a.x * d, a.y * d, a.z * d); }
-
-		public override string ToString(){
-			return "(" + x + ", " + y + ", " + z + ")";
-		}
 	}
 
 	public struct Quaternion {
@@ -352,7 +344,7 @@ namespace UnityEngine {
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-	public enum SystemLanguage { English, Unknown }
+	public enum SystemLanguage { English }
 
 	public class HideInInspector : Attribute {
 	}
