@@ -52,7 +52,7 @@ public class CountdownText : MonoBehaviour {
 		if(inVal < 0.1f){
 			tl = ".0";	
 		}
-		if(inVal < 1f){
+		if(tl.StartsWith(".")){
 			tl = "0" + tl;	
 		}
 		if(tl.IndexOf(".") == -1){

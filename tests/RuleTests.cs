@@ -128,6 +128,7 @@ public class RuleTests : GameTest {
 		Assert.Equal("0.0", CountdownText.formatTime(0));
 		Assert.Equal("0.0", CountdownText.formatTime(0.05f));
 		Assert.Equal("0.5", CountdownText.formatTime(0.5f));
+		Assert.Equal("1.0", CountdownText.formatTime(0.96f));
 		Assert.Equal("2.0", CountdownText.formatTime(2));
 		Assert.Equal("3.4", CountdownText.formatTime(3.42f));
 	}
