@@ -19,7 +19,7 @@ public class Billboarder : MonoBehaviour {
 			Transform t = currentCamera.transform;
 			for (var i = 0; i < billboarderList.Count; i++) {
 				Billboarder b = billboarderList[i] as Billboarder;
-				// Destroyed billboards stay in the static list and are skipped by this null check.
+				// Destroyed billboards leave the static list in OnDestroy.
 				if(b != null){
 					float tdx = px - b.transform.position.x;
 					float tdz = pz - b.transform.position.z;
@@ -38,6 +38,10 @@ public class Billboarder : MonoBehaviour {
 		}
 		// Each Start shrinks the current scale to 80 percent.
 		transform.localScale *= 0.8f;
+	}
+	
+	void OnDestroy(){
+		billboarderList.Remove(this);
 	}
 	
 	void tick(Transform inTransform){

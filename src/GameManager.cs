@@ -229,7 +229,7 @@ public class GameManager : MonoBehaviour
         //Set-up Ads
         AdHandler.init(false);
         AdHandler.showInterstitial(true);
-        interstitialPending = false;
+        interstitialPending = true;
  
         // The UI root must exist before loadingCompleteDialogs runs, because displayPrefab parents
         // every screen under it.

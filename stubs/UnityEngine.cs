@@ -81,9 +81,11 @@ namespace UnityEngine {
 					DestroyImmediate(child.gameObject);
 				}
 				foreach(Component c in go.components){
+					Engine.Send(c, "OnDestroy");
 					c.destroyed = true;
 				}
 			}else if(obj is Component c){
+				Engine.Send(c, "OnDestroy");
 				c.destroyed = true;
 				c.gameObject.components.Remove(c);
 			}

@@ -8,7 +8,7 @@ using UnityEngine;
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test starts the game afresh in the example's scene: the engine stand-in's and the game's
-// static state is put back as it was before any test ran, then the first frame runs.
+// static state is put back as it was before any test ran, then the start runs its wait for an ad.
 public abstract class GameTest {
 	static readonly List<(FieldInfo field, object value)> statics = new[] { typeof(GameManager), typeof(Engine) }
 		.SelectMany(t => t.Assembly.GetTypes())
@@ -21,6 +21,7 @@ public abstract class GameTest {
 	protected GameTest(){
 		File.Delete(PlayerPrefs.path);
 		Restart();
+		Frames(Game.adWaitTime + 0.1f);
 	}
 
 	// A new start of the game; saved data stays.

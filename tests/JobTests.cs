@@ -6,7 +6,7 @@ using Xunit;
 public class JobTests : GameTest {
 
 	[Fact]
-	public void StartUpCountsThePlayAndShowsTheMainMenu(){
+	public void StartUpCountsThePlayWaitsForTheAdAndShowsTheMainMenu(){
 		Assert.Equal(1, Game.getIntData("totalplays"));
 		Assert.Contains("This is your 1 play!", Output);
 		Assert.Equal(1, Game.selectedVehicle);
@@ -23,6 +23,11 @@ public class JobTests : GameTest {
 		Assert.False(second);
 		Assert.Equal(1, Game.getIntData("totalplays"));
 		Assert.Single(Screens());
+
+		Restart();
+		Assert.Equal(new[] { "Loading_Prefab" }, Screens());
+		Frames(Game.adWaitTime + 0.1f);
+		Assert.Equal(new[] { "MainMenu_Prefab" }, Screens());
 	}
 
 	[Fact]

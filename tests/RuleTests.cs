@@ -40,6 +40,7 @@ public class RuleTests : GameTest {
 	[Fact]
 	public void PeriodicInterstitialNeedsEveryCondition(){
 		GameManager.interstitialDisplayTime = 5;
+		Game.interstitialPending = false;
 		Game.playerInGame = true;
 		Game.allowInterstitials = true;
 		Game.displayPrefab(Game.Controls_Prefab);
