@@ -18,7 +18,7 @@ public class Billboarder : MonoBehaviour {
 			float range = 100;
 			Transform t = currentCamera.transform;
 			for (var i = 0; i < billboarderList.Count; i++) {
-				Billboarder b = billboarderList[i] as Billboarder;
+				Billboarder b = billboarderList[i];
 				// Destroyed billboards leave the static list in OnDestroy.
 				if(b != null){
 					float tdx = px - b.transform.position.x;

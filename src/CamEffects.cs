@@ -36,10 +36,9 @@ public class CamEffects : MonoBehaviour {
 	
 	public static void setDrawDistance(bool inVal){
 		if(self != null){
-			float[] dda = new float[32];
 			// Zeros in layerCullDistances make every layer use the camera's far clip plane. The
 			// chosen setting is stored but does not change the distances.
-			currentCamera.layerCullDistances = dda;
+			currentCamera.layerCullDistances = new float[32];
 			PlayerPrefs.SetInt("draw_distance", (inVal ? 1 : 0));
 		}
 	}

@@ -10,7 +10,7 @@ public class CountdownText : MonoBehaviour {
 	void Start(){
 		self = this;
 		if(theLabel == null){
-			theLabel = gameObject.GetComponent<UILabel>() as UILabel;
+			theLabel = gameObject.GetComponent<UILabel>();
 			if(theLabel != null){
 				theLabel.enabled = false;
 			}

@@ -384,7 +384,7 @@ public class GameManager : MonoBehaviour
     public void spawnVehicle(int id)
     {
         // id is a 0-based index into availableVehicles. An out-of-range id throws.
-        GameObject newVehicle = (GameObject)Instantiate(Instance.availableVehicles[id]);
+        Instantiate(Instance.availableVehicles[id]);
     }
  
     public void exitVehicleSelect()
@@ -553,7 +553,7 @@ public class GameManager : MonoBehaviour
                 else
                 {
                     //If we haven't got player select then just spawn the current vehicle.
-                    GameObject newVehicle = (GameObject)Instantiate(Instance.availableVehicles[cachedVehicleID]);
+                    Instantiate(Instance.availableVehicles[cachedVehicleID]);
                     // Started as a new coroutine, so the controls screen and banner appear in the
                     // same frame as the spawn.
                     StartCoroutine(Instance.loadingCompleteDialogs("TheCityControls"));
@@ -570,7 +570,7 @@ public class GameManager : MonoBehaviour
                 else
                 {
                     //If we haven't got player select then just spawn the current vehicle.
-                    GameObject newVehicle = (GameObject)Instantiate(Instance.availableVehicles[cachedVehicleID]);
+                    Instantiate(Instance.availableVehicles[cachedVehicleID]);
                     // Stunt mode uses the same controls screen as drift.
                     StartCoroutine(Instance.loadingCompleteDialogs("TheCityControls"));
                 }
