@@ -23,50 +23,50 @@ public class IAS_Grouping
 // Handles Google analytics requests
 public class IAS_Analytics
 {
-    private string SWH;
-    private string DID;
-    private string PID;
-    private string BID;
-    private string AVR;
-    private string SLA;
+    private string screenResolution;
+    private string clientID;
+    private string propertyID;
+    private string bundleID;
+    private string appVersion;
+    private string systemLanguage;
     public IAS_Analytics()
     {
         // Captured once per instance, so a later rotation or resolution change is not reflected.
-        SWH = Screen.width + "x" + Screen.height;
-        DID = string.Empty;
-        PID = WWW.EscapeURL("UA-00000000-0");
-        BID = WWW.EscapeURL(IAS_Manager.Instance.BundleID);
-        AVR = WWW.EscapeURL(IAS_Manager.Instance.AppVersion);
-        SLA = Application.systemLanguage.ToString().ToLower();
+        screenResolution = Screen.width + "x" + Screen.height;
+        clientID = string.Empty;
+        propertyID = WWW.EscapeURL("UA-00000000-0");
+        bundleID = WWW.EscapeURL(IAS_Manager.Instance.BundleID);
+        appVersion = WWW.EscapeURL(IAS_Manager.Instance.AppVersion);
+        systemLanguage = Application.systemLanguage.ToString().ToLower();
     }
 
     /// <summary>
-    /// Category, action and label are URL-escaped before being appended. V is sent as the event
-    /// value.
+    /// Category, action and label are URL-escaped before being appended. value is sent as the
+    /// event value.
     /// </summary>
-    public void LogEvent(string C, string A, string L = null, int V = 0)
+    public void LogEvent(string category, string action, string label = null, int value = 0)
     {
-        C = WWW.EscapeURL(C);
-        A = WWW.EscapeURL(A);
-        L = WWW.EscapeURL(L);
+        category = WWW.EscapeURL(category);
+        action = WWW.EscapeURL(action);
+        label = WWW.EscapeURL(label);
 
         string Content = string.Empty;
         Content += "http://www.google-analytics.com/collect?v=1";
-        Content += "&ul=" + SLA;
+        Content += "&ul=" + systemLanguage;
         Content += "&t=event";
-        Content += "&sr=" + SWH;
+        Content += "&sr=" + screenResolution;
         // The bundle ID is sent as both app name and app ID.
-        Content += "&an=" + BID;
-        Content += "&tid=" + PID;
-        Content += "&aid=" + BID;
-        Content += "&cid=" + DID;
+        Content += "&an=" + bundleID;
+        Content += "&tid=" + propertyID;
+        Content += "&aid=" + bundleID;
+        Content += "&cid=" + clientID;
         Content += "&_u=.sB";
-        Content += "&av=" + AVR;
+        Content += "&av=" + appVersion;
         Content += "&_v=ma1b3";
-        Content += "&ec=" + C;
-        Content += "&ea=" + A;
-        Content += "&ev=" + V;
-        Content += "&el=" + L;
+        Content += "&ec=" + category;
+        Content += "&ea=" + action;
+        Content += "&ev=" + value;
+        Content += "&el=" + label;
         Content += "&qt=2500";
         Content += "&z=185";
 
@@ -74,26 +74,26 @@ public class IAS_Analytics
     }
 
     /// <summary>
-    /// F sets exf to 1 for a fatal exception and 0 otherwise.
+    /// fatal sets exf to 1 for a fatal exception and 0 otherwise.
     /// </summary>
-    public void LogError(string D, bool F = false)
+    public void LogError(string description, bool fatal = false)
     {
-        D = WWW.EscapeURL(D);
+        description = WWW.EscapeURL(description);
 
         string Content = string.Empty;
         Content += "http://www.google-analytics.com/collect?v=1";
-        Content += "&ul=" + SLA;
+        Content += "&ul=" + systemLanguage;
         Content += "&t=exception";
-        Content += "&sr=" + SWH;
-        Content += "&an=" + BID;
-        Content += "&tid=" + PID;
-        Content += "&aid=" + BID;
-        Content += "&cid=" + DID;
+        Content += "&sr=" + screenResolution;
+        Content += "&an=" + bundleID;
+        Content += "&tid=" + propertyID;
+        Content += "&aid=" + bundleID;
+        Content += "&cid=" + clientID;
         Content += "&_u=.sB";
-        Content += "&av=" + AVR;
+        Content += "&av=" + appVersion;
         Content += "&_v=ma1b3";
-        Content += "&exd=" + (D);
-        Content += "&exf=" + (F ? 1 : 0);
+        Content += "&exd=" + (description);
+        Content += "&exf=" + (fatal ? 1 : 0);
         Content += "&qt=2500";
         Content += "&z=185";
 
