@@ -38,11 +38,11 @@ public class GameManager : MonoBehaviour
     public GameObject BackScreen_Prefab;            // Reference to 'BackScreen_Prefab'
     public GameObject LevelEnd_Prefab;				// Reference to 'LevelEnd_Prefab'
     public GameObject BonusText_Prefab;             // Reference to 'BonusText_Prefab'
-    public GameObject ConfirmLevelEnd_Prefab;       // Reference to '"ConfirmLevelEnd_Prefab'
-    public GameObject VehicleSel_Prefab;            // Reference to '"VehicleSel_Prefab'
-    public GameObject ConfirmVehicleSelect_Prefab;  // Reference to '"ConfirmVehicleSelect_Prefab'
-    public GameObject Radio_Prefab;                 // Reference to '"Radio_Prefab'
-    public GameObject LoadingAd_Prefab;             // Reference to '"LoadingAd_Prefab'
+    public GameObject ConfirmLevelEnd_Prefab;       // Reference to 'ConfirmLevelEnd_Prefab'
+    public GameObject VehicleSel_Prefab;            // Reference to 'VehicleSel_Prefab'
+    public GameObject ConfirmVehicleSelect_Prefab;  // Reference to 'ConfirmVehicleSelect_Prefab'
+    public GameObject Radio_Prefab;                 // Reference to 'Radio_Prefab'
+    public GameObject LoadingAd_Prefab;             // Reference to 'LoadingAd_Prefab'
  
     private int _selectedVehicle;					// User-defined-selected vehicle (by ID)
     private string _selectedColour;					// User-defined-selected vehicle colour
@@ -186,7 +186,7 @@ public class GameManager : MonoBehaviour
     {
         //If the instance hasn't been set, define it.
         //Otherwise delete the other instances of the GameManager, since it's
-        //vasically a private singleton it shouldn't be needed anymore!
+        //basically a private singleton it shouldn't be needed anymore!
         if (Instance == null)
         {
             Instance = this;
@@ -312,7 +312,7 @@ public class GameManager : MonoBehaviour
     #region Data Manipulation
  
     /// <summary>
-    /// Sets the value of a string in the player's number, overwriting data.
+    /// Sets the value of a string in the player prefs, overwriting data.
     /// </summary>
     /// <param name="prefString">The key for the string to be changed.</param>
     /// <param name="data">The value for the string to be changed to.</param>
@@ -328,7 +328,7 @@ public class GameManager : MonoBehaviour
     }
  
     /// <summary>
-    /// Sets the value of an integer in the player's number, overwriting data.
+    /// Sets the value of an integer in the player prefs, overwriting data.
     /// </summary>
     /// <param name="prefString">The key for the integer to be changed.</param>
     /// <param name="data">The value for the integer to be changed to.</param>
@@ -342,7 +342,7 @@ public class GameManager : MonoBehaviour
     }
  
     /// <summary>
-    /// Saves current player number data, should be run in an OnDestroy when attempting to exit the app.
+    /// Saves current player prefs data, should be run in an OnDestroy when attempting to exit the app.
     /// </summary>
     public void saveData()
     {
@@ -351,7 +351,7 @@ public class GameManager : MonoBehaviour
     }
  
     /// <summary>
-    /// Returns a string value from the player's number
+    /// Returns a string value from the player prefs
     /// </summary>
     public string getStringData(string prefString)
     {
@@ -363,7 +363,7 @@ public class GameManager : MonoBehaviour
     }
  
     /// <summary>
-    /// Returns an integer value from the player's number
+    /// Returns an integer value from the player prefs
     /// </summary>
     public int getIntData(string prefString)
     {
@@ -414,7 +414,7 @@ public class GameManager : MonoBehaviour
  
     //Where UIObject is the BasicPrefab instance (which contains basic UI)
     /// <summary>
-    /// Dsiplays a prefab in the GameManager's display root
+    /// Displays a prefab in the GameManager's display root
     /// </summary>
     /// <param name="prefab">Prefab to display, should be attached to a root on the object with basic collider and UISprite</param>
     public void displayPrefab(GameObject prefab)
