@@ -48,17 +48,17 @@ public class CountdownText : MonoBehaviour {
 	public static string formatTime(float inVal){
 		// "#.#" gives an empty string for zero and no leading zero below 1, which the checks below
 		// fill in. Example: 0.5 gives ".5", then "0.5".
-		string tl = (inVal).ToString("#.#");
+		string formatted = (inVal).ToString("#.#");
 		if(inVal < 0.1f){
-			tl = ".0";	
+			formatted = ".0";	
 		}
-		if(tl.StartsWith(".")){
-			tl = "0" + tl;	
+		if(formatted.StartsWith(".")){
+			formatted = "0" + formatted;	
 		}
-		if(tl.IndexOf(".") == -1){
-			tl = tl + ".0";	
+		if(formatted.IndexOf(".") == -1){
+			formatted = formatted + ".0";	
 		}
-		return tl;
+		return formatted;
 	}
 	
 	/// <summary>
